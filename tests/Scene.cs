@@ -27,6 +27,12 @@ static class Scene
 		UnityEngine.Random.InitState(7);
 		Loaded = null;
 		EngineLoop.SceneBuilder = scene => Loaded = scene;
+		return Build();
+	}
+
+	/// <summary>Main camera with its effects, InputManager and World, as every scene starts.</summary>
+	public static World Build()
+	{
 		GameObject cam = new GameObject("Main Camera") { tag = "MainCamera" };
 		Camera = cam.AddComponent<Camera>();
 		cam.AddComponent<EdgeDetection>();

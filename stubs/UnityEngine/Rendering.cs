@@ -81,8 +81,13 @@ namespace UnityEngine
 		public static Texture GetGlobalTexture(string key) => Get<Texture>(key);
 		public static void SetGlobalVector(string key, Vector4 value) { globals[key] = value; }
 		public static Vector4 GetGlobalVector(string key) => Get<Vector4>(key);
-		public static void SetGlobalVectorArray(string key, Vector4[] values) { globals[key] = (Vector4[])values.Clone(); }
-		public static Vector4[] GetGlobalVectorArray(string key) => Get<Vector4[]>(key);
+		/// <summary>The first set fixes the array's size; later sets fill it from the start.</summary>
+		public static void SetGlobalVectorArray(string key, Vector4[] values)
+		{
+			if (globals.TryGetValue(key, out object old) && old is Vector4[] array) System.Array.Copy(values, array, System.Math.Min(values.Length, array.Length));
+			else globals[key] = (Vector4[])values.Clone();
+		}
+		public static Vector4[] GetGlobalVectorArray(string key) => (Vector4[])Get<Vector4[]>(key)?.Clone();
 	}
 
 	public static class Graphics
