@@ -82,12 +82,13 @@ public class MenuTests
 		Assert.Equal(0.25f, menu.Endings[0].color.a);
 	}
 
-	static string Example(params string[] keys)
+	/// <summary>A run of the example with its prefs under the given folder.</summary>
+	internal static string Example(string prefs, params string[] keys)
 	{
 		ProcessStartInfo start = new ProcessStartInfo("dotnet") { RedirectStandardOutput = true };
 		start.ArgumentList.Add(Path.Combine(System.AppContext.BaseDirectory, "Example.dll"));
 		foreach (string key in keys) start.ArgumentList.Add(key);
-		start.Environment["XDG_CONFIG_HOME"] = Path.Combine(Scene.Prefs, "example");
+		start.Environment["XDG_CONFIG_HOME"] = prefs;
 		using Process run = Process.Start(start);
 		string output = run.StandardOutput.ReadToEnd();
 		run.WaitForExit();
@@ -97,12 +98,13 @@ public class MenuTests
 	[Fact]
 	public void ExampleStartsTheGameAndTheNextRunKeepsTheQuality()
 	{
-		string first = Example("DownArrow", "LeftArrow", "Nope", "DownArrow", "Return");
+		string prefs = Path.Combine(Scene.Prefs, "example");
+		string first = Example(prefs, "DownArrow", "LeftArrow", "Nope", "DownArrow", "Return");
 		Assert.Contains("QUALITY: LOW", first);
 		Assert.Contains("unknown key Nope, skipped", first);
 		Assert.Contains("ending F: alpha 0.25", first);
 		Assert.EndsWith("=Credits", first);
-		string second = Example("Return");
+		string second = Example(prefs, "Return");
 		Assert.Contains("QUALITY: LOW", second);
 		Assert.EndsWith("=MorningA", second);
 	}

@@ -17,12 +17,15 @@ static class Scene
 	public static InputManager Input;
 	public static string Loaded;
 
+	public static System.IO.StringWriter Log;
+
 	static Scene() { Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Prefs); }
 
 	/// <summary>A new scene: main camera with its effects, InputManager and World, in that order.</summary>
 	public static World Start(string name)
 	{
 		EngineLoop.Reset(name);
+		Console.SetOut(Log = new System.IO.StringWriter());
 		PlayerPrefs.DeleteAll();
 		UnityEngine.Random.InitState(7);
 		Loaded = null;
@@ -62,6 +65,9 @@ static class Scene
 		}
 		return done();
 	}
+
+	/// <summary>Runs until the player is up and the scene's fade-in has handed over to the game.</summary>
+	public static bool Ready() => Until(() => World.GameStatus == "GAME" && World.PlayerScr.Anim != "Wake", 150);
 
 	/// <summary>The key is down for one frame.</summary>
 	public static void Tap(KeyCode key)
