@@ -39,14 +39,17 @@ public class GameClues : MonoBehaviour
 			ClueA[i] = Random.Range(0,9);
 			ClueB[i] = Random.Range(0,9);
 			ClueC[i] = Random.Range(0,9);
-			// Digits carried over from the previous scene replace the random ones, then their keys
-			// are dropped.
+			// Digits carried over from the previous scene replace the random ones; the digits in use
+			// are stored again for the next scene.
 			if (DataTransfer.Ints.ContainsKey("ClueA"+i)) ClueA[i] = DataTransfer.Ints["ClueA"+i];
 			if (DataTransfer.Ints.ContainsKey("ClueB"+i)) ClueB[i] = DataTransfer.Ints["ClueB"+i];
 			if (DataTransfer.Ints.ContainsKey("ClueC"+i)) ClueC[i] = DataTransfer.Ints["ClueC"+i];
 			DataTransfer.Ints.Remove("ClueA"+i);
 			DataTransfer.Ints.Remove("ClueB"+i);
 			DataTransfer.Ints.Remove("ClueC"+i);
+			DataTransfer.Ints.Add("ClueA"+i,ClueA[i]);
+			DataTransfer.Ints.Add("ClueB"+i,ClueB[i]);
+			DataTransfer.Ints.Add("ClueC"+i,ClueC[i]);
 		}
 	}
 
