@@ -16,7 +16,7 @@ namespace UnityEngine
 
 	public enum KeyCode
 	{
-		None, Backspace, Return, Escape, Space,
+		Backspace, Return, Escape, Space,
 		Alpha0, Alpha1, Alpha2, Alpha3, Alpha4, Alpha5, Alpha6,
 		A, D, F, M, N, S, W,
 		UpArrow, DownArrow, RightArrow, LeftArrow,
