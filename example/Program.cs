@@ -9,10 +9,9 @@ public static class Program
 {
 	static readonly string[] Choices = { "PLAY", "QUALITY", "CREDITS", "EXIT" };
 
-	/// <summary>The "=MainMenu" scene: main camera with its effects, InputManager, World, then the menu.</summary>
-	public static TitleMenu BuildMainMenu()
+	/// <summary>What every scene starts with: main camera with its effects, InputManager, World.</summary>
+	public static World BuildWorld()
 	{
-		EngineLoop.Reset("=MainMenu");
 		GameObject cam = new GameObject("Main Camera") { tag = "MainCamera" };
 		cam.AddComponent<Camera>();
 		cam.AddComponent<EdgeDetection>();
@@ -27,6 +26,14 @@ public static class Program
 		World world = new GameObject("World").AddComponent<World>();
 		world.INPUT = input;
 		world.SnowTra = new GameObject("Snow").transform;
+		return world;
+	}
+
+	/// <summary>The "=MainMenu" scene: the world, then the menu.</summary>
+	public static TitleMenu BuildMainMenu()
+	{
+		EngineLoop.Reset("=MainMenu");
+		World world = BuildWorld();
 		TitleMenu menu = new GameObject("Title Menu").AddComponent<TitleMenu>();
 		menu.World = world;
 		menu.Menu = new Transform[Choices.Length];

@@ -78,9 +78,8 @@ public class FlashbackSequence : MonoBehaviour
 	{
         if (World.SnowTra) {
             Vector2 PortCircle = Random.insideUnitCircle * 5;
-            // Moves snow around the camera at a random offset up to 5 units each frame; camera y
-            // feeds the snow's z.
-            World.SnowTra.position = new Vector3(_Camera.position.x + PortCircle.x, World.SnowTra.position.y, _Camera.position.y + PortCircle.y);
+            // Moves snow around the camera at a random offset up to 5 units each frame.
+            World.SnowTra.position = new Vector3(_Camera.position.x + PortCircle.x, World.SnowTra.position.y, _Camera.position.z + PortCircle.y);
         }
         
         for (int I = 0; I < FlashbackInteract.Length; I++) {

@@ -3,7 +3,6 @@
 using System;
 using Pathfinding;
 using UnityEngine;
-using UnityStandardAssets.ImageEffects;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -36,20 +35,9 @@ static class Scene
 	/// <summary>Main camera with its effects, InputManager and World, as every scene starts.</summary>
 	public static World Build()
 	{
-		GameObject cam = new GameObject("Main Camera") { tag = "MainCamera" };
-		Camera = cam.AddComponent<Camera>();
-		cam.AddComponent<EdgeDetection>();
-		cam.AddComponent<ContrastEnhance>();
-		cam.AddComponent<Antialiasing>();
-		cam.AddComponent<NoiseAndScratches>();
-		cam.AddComponent<CC_DoubleVision>();
-		cam.AddComponent<CC_RGBSplit>();
-		cam.AddComponent<CC_AnalogTV>();
-		cam.AddComponent<BloomOptimized>();
-		Input = new GameObject("Input").AddComponent<InputManager>();
-		World = new GameObject("World").AddComponent<World>();
-		World.INPUT = Input;
-		World.SnowTra = new GameObject("Snow").transform;
+		World = Program.BuildWorld();
+		Camera = Camera.main;
+		Input = World.INPUT;
 		return World;
 	}
 

@@ -235,7 +235,7 @@ public class StoryTests
 		World world = Level("=Orphan-Inside");
 		FlashbackSequence memories = Scene.Add<FlashbackSequence>("Flashbacks", Vector3.zero);
 		memories.World = world;
-		memories._Camera = Camera.main.transform;
+		memories._Camera = Scene.Add<Transform>("Memory Camera", new Vector3(0, 20, 0));
 		memories.TransitionRenderer = memories.gameObject.AddComponent<MeshRenderer>();
 		memories.SaveOnDataTransfer = "FlashBack2";
 		memories.SceneNext = "=House";
@@ -261,6 +261,7 @@ public class StoryTests
 		Assert.False(memories.FlashbackInteract[1].GetComponent<Renderer>().enabled);
 		Assert.False(memories.FlashbackInteract[1].GetComponent<Collider>().enabled);
 		Assert.Same(memories.BGOIWindowsMorning, memories.BGOIWindows.material);
+		Assert.InRange(world.SnowTra.position.z, -5f, 5f);
 		for (int i = 0; i < 3; i++)
 		{
 			Assert.Equal(i, memories.Flashback);

@@ -68,7 +68,6 @@ namespace UnityEngine
 			pendingScene = null;
 			activeScene = sceneName;
 			QuitRequested = false;
-			SceneBuilder = null;
 			Shader.globals.Clear();
 			Input.Clear();
 			Time.deltaTime = Time.unscaledDeltaTime = 0;
