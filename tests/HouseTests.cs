@@ -5,14 +5,7 @@ using Xunit;
 
 public class HouseTests
 {
-	static GamePlayer House(Vector3 at)
-	{
-		Scene.Start("=House");
-		Scene.Floor();
-		GamePlayer player = Scene.Player(at);
-		Scene.Santa(new Vector3(-20, 0, -20), new Vector3(-22, 0, -20), Scene.GasAreas(new Vector3(-25, 0, -25)), false);
-		return player;
-	}
+	static GamePlayer House(Vector3 at) => Scene.Level("=House", at, new Vector3(-20, 0, -20));
 
 	[Fact]
 	public void PlayerWakesRunsAlongTheCameraAndStopsAtWalls()

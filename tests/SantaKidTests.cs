@@ -98,10 +98,7 @@ public class SantaKidTests
 
 	static GameKid Kid(Vector3 player, Vector3 santa)
 	{
-		Scene.Start("=House");
-		Scene.Floor();
-		Scene.Player(player);
-		Scene.Santa(santa, new Vector3(-20, 0, -20), Scene.GasAreas(new Vector3(-25, 0, -25)), false);
+		Scene.Level("=House", player, santa);
 		return Scene.Kid(Vector3.zero, new Vector3(5, 0, 0));
 	}
 

@@ -140,6 +140,16 @@ static class Scene
 		return p;
 	}
 
+	/// <summary>A level with a floor, the player and Santa standing by, his bag and gas area far off.</summary>
+	public static GamePlayer Level(string name, Vector3 player, Vector3 santa)
+	{
+		Start(name);
+		Floor();
+		GamePlayer p = Player(player);
+		Santa(santa, new Vector3(-20, 0, -20), GasAreas(new Vector3(-25, 0, -25)), false);
+		return p;
+	}
+
 	/// <summary>Gas areas under one parent, each with three pour points, a bag point and a toss point.</summary>
 	public static Transform GasAreas(params Vector3[] at)
 	{

@@ -91,14 +91,7 @@ public class StoryTests
 		Assert.Contains("ending A: alpha 1", MenuTests.Example(Scene.Prefs));
 	}
 
-	static World Level(string name)
-	{
-		World world = Scene.Start(name);
-		Scene.Floor();
-		Scene.Player(Vector3.zero);
-		Scene.Santa(new Vector3(-20, 0, -20), new Vector3(-22, 0, -20), Scene.GasAreas(new Vector3(-25, 0, -25)), false);
-		return world;
-	}
+	static World Level(string name) => Scene.Level(name, Vector3.zero, new Vector3(-20, 0, -20)).World;
 
 	/// <summary>Opens the interaction at the player's interactable and closes it again, taking its item.</summary>
 	static void UseInteraction()

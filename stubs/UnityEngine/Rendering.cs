@@ -44,7 +44,6 @@ namespace UnityEngine
 				if (own == null) own = System.Array.ConvertAll(shared, m => new Material(m));
 				return (Material[])own.Clone();
 			}
-			set { own = (Material[])value.Clone(); }
 		}
 
 		public Material material { get => materials[0]; set { own = new[] { value }; } }
