@@ -35,9 +35,8 @@ public class AudioLoop : MonoBehaviour {
 				} else {
 						Debug.Log("AudioPlay \""+gameObject.name+"\" have a missing audio clip.");
 						Destroy(gameObject);
+						return;
 				}
-				// Runs even after Destroy, which waits until the frame ends; a missing clip makes
-				// this line fail.
 				Audio.time = Random.value * Audio.clip.length;
 				AudioSpeed = Audio.pitch + Random.Range(-PitchShift,PitchShift);
 				// Base volume is kept so the World volume multiplies it rather than compounding

@@ -15,11 +15,11 @@ public class Controls : MonoBehaviour
 	public virtual void  Start ()
 	{
 	    // Later scenes find the flag and remove the hint at once.
+	    Rnd = GetComponent<Renderer>();
 	    if (World.DataTransfer.Ints.ContainsKey("Controls")) {
 	        Destroy(gameObject);
         } else {
             World.DataTransfer.Ints.Add("Controls", 0);
-    	    Rnd = GetComponent<Renderer>();
             Alpha = 0;
         }
 	}

@@ -135,7 +135,7 @@ public class GameKid : MonoBehaviour
 						while(true)
 						{
 							Found = true;
-							Area = World.ExploreArea.GetChild(UnityEngine.Random.Range(0, World.ExploreArea.childCount - 1));
+							Area = World.ExploreArea.GetChild(UnityEngine.Random.Range(0, World.ExploreArea.childCount));
 							GameExploreArea ea = Area.GetComponent<GameExploreArea>();
 							if (ea) Found = ea.Explorable;
 							if (Found)

@@ -196,9 +196,7 @@ public virtual void Update () {
 			//Finish Animation
 			if (World.Interact.BagAnimation) {
 				World.BagAniPlay = "InteractDone";
-				// The check reads World.Interact but the animation is played on Interactable, so
-				// both are expected to point to the same object here.
-				Interactable.BagAnimation.Play (World.BagAniPlay, PlayMode.StopAll);
+				World.Interact.BagAnimation.Play (World.BagAniPlay, PlayMode.StopAll);
 			}
 
 			//Game

@@ -70,6 +70,7 @@ public class EffectsTests
 		Assert.Contains("AudioPlay \"Silent Wind\" have a missing audio clip.", Scene.Log.ToString());
 		Assert.False(play);
 		Assert.False(loop);
+		Assert.DoesNotContain("at AudioLoop", Scene.Log.ToString());
 	}
 
 	[Fact]

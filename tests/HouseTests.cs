@@ -28,6 +28,15 @@ public class HouseTests
 		Assert.InRange(player.transform.position.x, 0.3f, 0.6f);
 		Scene.Run(60);
 		Assert.InRange(player.transform.position.x, 2.7f, 2.76f);
+		UnityEngine.Input.Release(KeyCode.UpArrow);
+		for (int i = 0; i < 2; i++)
+		{
+			float x = player.transform.position.x;
+			player.Anim = "Thrown";
+			Scene.Run(10);
+			Assert.InRange(player.transform.position.x, x - 0.3f, x - 0.1f);
+			Assert.True(Scene.Until(() => player.Anim == "Idle", 40));
+		}
 	}
 
 	[Fact]
@@ -127,10 +136,21 @@ public class HouseTests
 		Assert.Same(near, player.Interactable);
 		Assert.Equal(0.5f, near.Highlight.GetComponent<Renderer>().material.GetFloat("_White"));
 		Assert.False(bag.Active);
-		world.BagAniPlay = "Interact";
-		world.BagAni.Play("Interact");
+		world.BagAniPlay = "Bag-Down";
+		world.BagAni.Play("Bag-Down");
 		Scene.Run(31);
 		Assert.True(bag.Active);
+		bag.CameraView = new GameObject("Bag View").transform;
+		player.transform.position = new Vector3(-1.3f, 0, 0);
+		Scene.Run(1);
+		Scene.Tap(KeyCode.Return);
+		Scene.Run(10);
+		Assert.Equal("INTERACT", world.GameStatus);
+		Assert.Null(player.Interactable);
+		Scene.Tap(KeyCode.Return);
+		Assert.Equal("GAME", world.GameStatus);
+		Assert.DoesNotContain("Exception", Scene.Log.ToString());
+		Assert.True(Scene.Until(() => bag.Active, 40));
 		player.transform.position = new Vector3(5, 0, 0);
 		Scene.Run(10);
 		Assert.Null(player.Interactable);

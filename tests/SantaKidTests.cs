@@ -106,15 +106,23 @@ public class SantaKidTests
 	public void KidWandersToAnExploreArea()
 	{
 		GameKid kid = Kid(new Vector3(-10, 0, -10), new Vector3(20, 0, 20));
+		GameExploreArea closed = Scene.World.ExploreArea.GetChild(0).GetComponent<GameExploreArea>();
+		closed.transform.position = new Vector3(-5, 0, 0);
+		closed.DisableOnGasArea = Scene.World.GasArea.GetChild(0).GetComponent<GameGasArea>();
+		Scene.Add<GameExploreArea>("Explore Area", new Vector3(5, 0, 0), Scene.World.ExploreArea).World = Scene.World;
 		Scene.Run(60);
 		Assert.Equal(Vector3.zero, kid.transform.position);
 		Vector3 at = kid.transform.position;
-		Assert.True(Scene.Until(() =>
+		bool arrived = false;
+		// With only the last area open, a search that misses it never ends: the frames run aside.
+		System.Threading.Thread frames = new System.Threading.Thread(() => arrived = Scene.Until(() =>
 		{
 			bool still = kid.transform.position == at && at.x > 4;
 			at = kid.transform.position;
 			return still;
-		}, 400));
+		}, 400)) { IsBackground = true };
+		frames.Start();
+		Assert.True(frames.Join(10000) && arrived);
 		Assert.InRange(at.x, 4.5f, 5.5f);
 		Assert.InRange(at.z, -0.5f, 0.5f);
 		Scene.Run(10);
@@ -159,7 +167,7 @@ public class SantaKidTests
 		GameDoor door = Scene.Add<GameDoor>("Door", new Vector3(0, 0, 2));
 		door.World = Scene.World;
 		door.Door = Scene.Add<Pathfinding.NavmeshCut>("Door Leaf", new Vector3(0, 0, 2), door.transform).transform;
-		door.Door.localScale = new Vector3(2, 2, 0.2f);
+		door.Door.localScale = new Vector3(2, 2, 0.1f);
 		door.Lock1 = door.Lock2 = true;
 		bool through = false;
 		Func<bool> arrived = () =>

@@ -307,7 +307,9 @@ public class StoryTests
 		Assert.True(Scene.Until(() => !hint, 60));
 		Controls again = Scene.Add<Controls>("Controls", Vector3.zero);
 		again.World = world;
+		again.gameObject.AddComponent<MeshRenderer>();
 		Scene.Run(1);
 		Assert.False(again);
+		Assert.DoesNotContain("Exception", Scene.Log.ToString());
 	}
 }

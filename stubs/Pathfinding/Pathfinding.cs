@@ -1,6 +1,7 @@
 // Stand-in for the third-party A* path-finding package that GameSanta, GameKid, World, GameDoor and
 // GameGasArea use: not that package, a small working replacement with only the members they call
-// (shared/pathfinding.md). Paths are searched for real, on a 0.25-unit grid round the enabled cuts.
+// (shared/pathfinding.md). Paths are searched for real, on a 0.25-unit grid round the enabled cuts;
+// a cell that a cut overlaps at all is blocked.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -38,12 +39,18 @@ namespace Pathfinding
 			return holes;
 		}
 
-		static bool Blocked(List<Hole> holes, float x, float z)
+		// A hole's half size along x and along z of the world.
+		static float ExtentX(Hole h) => h.halfX * Math.Abs(h.cos) + h.halfZ * Math.Abs(h.sin);
+		static float ExtentZ(Hole h) => h.halfX * Math.Abs(h.sin) + h.halfZ * Math.Abs(h.cos);
+
+		/// <summary>Whether any hole overlaps the square of half size r round (x, z); r = 0 tests the point.</summary>
+		static bool Blocked(List<Hole> holes, float x, float z, float r)
 		{
 			foreach (Hole h in holes)
 			{
-				float dx = x - h.x, dz = z - h.z;
-				if (Math.Abs(dx * h.cos - dz * h.sin) <= h.halfX && Math.Abs(dx * h.sin + dz * h.cos) <= h.halfZ) return true;
+				float dx = x - h.x, dz = z - h.z, turned = r * (Math.Abs(h.cos) + Math.Abs(h.sin));
+				if (Math.Abs(dx) <= r + ExtentX(h) && Math.Abs(dz) <= r + ExtentZ(h)
+					&& Math.Abs(dx * h.cos - dz * h.sin) <= h.halfX + turned && Math.Abs(dx * h.sin + dz * h.cos) <= h.halfZ + turned) return true;
 			}
 			return false;
 		}
@@ -52,14 +59,25 @@ namespace Pathfinding
 		{
 			List<Hole> holes = Holes();
 			float length = Vector2.Distance(new Vector2(start.x, start.z), new Vector2(end.x, end.z));
-			bool clear = !Blocked(holes, end.x, end.z);
+			// Squares round samples a step apart cover the whole line.
+			bool clear = !Blocked(holes, end.x, end.z, Cell / 8);
 			for (float d = 0; clear && d < length; d += Cell / 4)
-				clear = !Blocked(holes, start.x + (end.x - start.x) * d / length, start.z + (end.z - start.z) * d / length);
+				clear = !Blocked(holes, start.x + (end.x - start.x) * d / length, start.z + (end.z - start.z) * d / length, Cell / 8);
 			if (clear) return new List<Vector3> { start, end };
 
-			float minX = Math.Min(start.x, end.x) - Margin, minZ = Math.Min(start.z, end.z) - Margin;
-			int w = (int)Math.Ceiling((Math.Max(start.x, end.x) + Margin - minX) / Cell);
-			int h = (int)Math.Ceiling((Math.Max(start.z, end.z) + Margin - minZ) / Cell);
+			// The grid takes in start, end and every hole, so a way round any of them is found.
+			float minX = Math.Min(start.x, end.x), minZ = Math.Min(start.z, end.z), maxX = Math.Max(start.x, end.x), maxZ = Math.Max(start.z, end.z);
+			foreach (Hole hole in holes)
+			{
+				minX = Math.Min(minX, hole.x - ExtentX(hole));
+				maxX = Math.Max(maxX, hole.x + ExtentX(hole));
+				minZ = Math.Min(minZ, hole.z - ExtentZ(hole));
+				maxZ = Math.Max(maxZ, hole.z + ExtentZ(hole));
+			}
+			minX -= Margin;
+			minZ -= Margin;
+			int w = (int)Math.Ceiling((maxX + Margin - minX) / Cell);
+			int h = (int)Math.Ceiling((maxZ + Margin - minZ) / Cell);
 			Func<int, Vector3> centre = i => new Vector3(minX + (i % w + 0.5f) * Cell, start.y, minZ + (i / w + 0.5f) * Cell);
 			int from = (int)((start.x - minX) / Cell) + (int)((start.z - minZ) / Cell) * w;
 			int goal = (int)((end.x - minX) / Cell) + (int)((end.z - minZ) / Cell) * w;
@@ -70,7 +88,7 @@ namespace Pathfinding
 			for (int i = 0; i < w * h; i++)
 			{
 				cost[i] = float.PositiveInfinity;
-				blocked[i] = i != from && Blocked(holes, centre(i).x, centre(i).z);
+				blocked[i] = i != from && Blocked(holes, centre(i).x, centre(i).z, Cell / 2);
 			}
 			Func<int, float> toEnd = i => Vector2.Distance(new Vector2(centre(i).x, centre(i).z), new Vector2(end.x, end.z));
 			PriorityQueue<int, float> open = new PriorityQueue<int, float>();

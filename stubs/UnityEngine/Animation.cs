@@ -68,16 +68,15 @@ namespace UnityEngine
 			}
 		}
 
-		/// <summary>A state not playing starts at time 0 and stops the others; one already playing goes on.</summary>
+		/// <summary>A state not playing starts from its time and stops (and rewinds) the others; one already playing goes on.</summary>
 		public bool Play(string animation, PlayMode mode = PlayMode.StopSameLayer)
 		{
 			AnimationState s = this[animation];
 			if (s == null) return false;
 			autoPlayed = true;
 			if (s.playing) return true;
-			foreach (AnimationState o in states.Values) o.playing = false;
+			foreach (AnimationState o in states.Values) if (o.playing) { o.playing = false; o.time = 0; }
 			s.playing = true;
-			s.time = 0;
 			return true;
 		}
 

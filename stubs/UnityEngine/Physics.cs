@@ -99,7 +99,7 @@ namespace UnityEngine
 
 		public bool CalculatePath(Vector3 targetPosition, NavMeshPath path)
 		{
-			path.corners = new[] { transform.position, targetPosition };
+			path.corners = Pathfinding.GridSearch.Find(transform.position, targetPosition).ToArray();
 			return true;
 		}
 	}

@@ -73,7 +73,7 @@ namespace UnityEngine
 	{
 		static Dictionary<string, int> prefs;
 
-		static string FilePath => Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "unity-stand-in", "PlayerPrefs.txt");
+		static string FilePath => Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData, Environment.SpecialFolderOption.Create), "unity-stand-in", "PlayerPrefs.txt");
 
 		static Dictionary<string, int> Prefs
 		{
