@@ -43,7 +43,7 @@ namespace Pathfinding
 		static float ExtentX(Hole h) => h.halfX * Math.Abs(h.cos) + h.halfZ * Math.Abs(h.sin);
 		static float ExtentZ(Hole h) => h.halfX * Math.Abs(h.sin) + h.halfZ * Math.Abs(h.cos);
 
-		/// <summary>Whether any hole overlaps the square of half size r round (x, z); r = 0 tests the point.</summary>
+		/// <summary>Whether any hole overlaps the square of half size r round (x, z).</summary>
 		static bool Blocked(List<Hole> holes, float x, float z, float r)
 		{
 			foreach (Hole h in holes)
