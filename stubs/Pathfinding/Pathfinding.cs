@@ -101,7 +101,7 @@ namespace Pathfinding
 				int i = open.Dequeue();
 				if (closed[i]) continue;
 				closed[i] = true;
-				if (toEnd(i) < toEnd(nearest)) nearest = i;
+				if (toEnd(i) < toEnd(nearest) || i == goal) nearest = i;
 				if (i == goal) break;
 				int x = i % w, z = i / w;
 				for (int dx = -1; dx <= 1; dx++)
