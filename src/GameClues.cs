@@ -35,10 +35,9 @@ public class GameClues : MonoBehaviour
 		ClueC = new int[3];
 		for (int i=0;i<3;i++)
 		{
-			// Random.Range with ints excludes the max, so digits are 0 to 8.
-			ClueA[i] = Random.Range(0,9);
-			ClueB[i] = Random.Range(0,9);
-			ClueC[i] = Random.Range(0,9);
+			ClueA[i] = Random.Range(0,10);
+			ClueB[i] = Random.Range(0,10);
+			ClueC[i] = Random.Range(0,10);
 			// Digits carried over from the previous scene replace the random ones; the digits in use
 			// are stored again for the next scene.
 			if (DataTransfer.Ints.ContainsKey("ClueA"+i)) ClueA[i] = DataTransfer.Ints["ClueA"+i];
@@ -61,8 +60,7 @@ public class GameClues : MonoBehaviour
 	{
 		GameDataTransfer DataTransfer = World.DataTransfer;
 
-		// Int Random.Range excludes the max, so the last child is never picked.
-		int ClueLocation = Random.Range(0,transform.childCount - 1);
+		int ClueLocation = Random.Range(0,transform.childCount);
 
 		if (!ClueUseA1)
 		{

@@ -296,7 +296,6 @@ public class HouseTests
 		Assert.Equal(new Vector2(0, (9 - clues.ClueA[1]) * 0.1f), strip.material.GetTextureOffset("_MainTex"));
 		Scene.Run(6);
 		Assert.Equal(2, clues.transform.childCount);
-		Assert.True(clues.ClueA.Concat(clues.ClueB).Concat(clues.ClueC).All(d => d >= 0 && d <= 8));
 		Assert.True(Scene.Ready());
 		Scene.Tap(KeyCode.Return);
 		Scene.Run(1);
@@ -326,6 +325,18 @@ public class HouseTests
 		Scene.Run(5);
 		Assert.Equal(code, next.ClueA);
 		Assert.False(again);
+		bool lastSpot = false, nine = false;
+		for (int run = 0; run < 10; run++)
+		{
+			Scene.Start("=House");
+			UnityEngine.Random.InitState(run);
+			GameClues fresh = Clues();
+			Scene.Run(8);
+			lastSpot |= !fresh.transform.Find("Spawn 8");
+			nine |= fresh.ClueA.Concat(fresh.ClueB).Concat(fresh.ClueC).Contains(9);
+		}
+		Assert.True(lastSpot);
+		Assert.True(nine);
 	}
 
 	[Fact]
