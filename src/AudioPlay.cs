@@ -26,7 +26,7 @@ public class AudioPlay : MonoBehaviour {
 				Audio = GetComponent<AudioSource>();
 
 				// Play Clip:
-				AudioClip AudioPlay = Clip[(int)(Random.value*Clip.Length)];
+				AudioClip AudioPlay = Clip[Random.Range(0,Clip.Length)];
 				if ( AudioPlay ) {
 						Audio.clip = AudioPlay;
 				} else {

@@ -84,7 +84,7 @@ public class GameKid : MonoBehaviour
 
 		// Element 0 of a returned path is the point where the request started, so the next
 		// waypoint to head for is element 1.
-		if (SeekPath.Count > 0)
+		if (SeekPath.Count > 1)
 			PosNext = SeekPath[1];
 
 		Vector2 DirNext = new Vector2(PosNext.x - transform.position.x, PosNext.z - transform.position.z).normalized;
@@ -376,7 +376,7 @@ public class GameKid : MonoBehaviour
 
 		SeekPath = p.vectorPath;
 		// The last point is stored as the arrival marker that the movement code tests against.
-		SeekPathLast = MLib.Vector3To2(SeekPath[SeekPath.Count - 1]);
+		if (SeekPath.Count > 0) SeekPathLast = MLib.Vector3To2(SeekPath[SeekPath.Count - 1]);
 		SeekPathDone = true;
 	}
 

@@ -105,7 +105,7 @@ public class GameSanta : MonoBehaviour
 		if (Nav) Nex = MLib.NavPathNext(m_Path);
 		// Index 0 of an A* vectorPath is the start point, so element 1 is the next waypoint to
 		// steer toward.
-		if (SeekPath.Count > 0) Nex = SeekPath[1];
+		if (SeekPath.Count > 1) Nex = SeekPath[1];
 		Vector2 Dir = new Vector2(Nex.x - this.transform.position.x, Nex.z - this.transform.position.z).normalized;
 		// While throwing, no AI state is re-chosen, so the throw animation runs to its end and
 		// triggers game over.
@@ -114,9 +114,9 @@ public class GameSanta : MonoBehaviour
 			if (!StatusStatic)
 			{
 				// AI.
+				if (GasAreaID >= 0 && GasAreaID < GasArea.Length && !GasArea[GasAreaID].HasChildren()) GasAreaID++;
 				if (GasAreaID >= 0 && GasAreaID < GasArea.Length)
 				{
-					if (!GasArea[GasAreaID].HasChildren()) GasAreaID++;
 					Vector2 BagPos = default(Vector2);
 					bool BagHere = false;
 					if (StatusCarry != "BAG")
@@ -239,7 +239,7 @@ public class GameSanta : MonoBehaviour
 		}
 		else
 		if (StatusAnimation != "Gas-StartReg") StatusGasEmit = false;
-		if (StatusAI == "TOSSFIRE" && StatusAnimation != "Bag-Fire")
+		if (StatusAI == "TOSSFIRE" && StatusAnimation != "Bag-Fire" && GasAreaID < GasArea.Length)
 		{
 			if (Vector2.Distance(MLib.Vector3To2(this.transform.position), MLib.Vector3To2(GasArea[GasAreaID].TossFirePosition())) < 0.25f)
 			{
@@ -421,7 +421,7 @@ public class GameSanta : MonoBehaviour
 					Nav.CalculatePath(GasArea[GasAreaID].NextPointPosition(), m_Path);
 				}
 				else
-				if (StatusAI == "TOSSFIRE")
+				if (StatusAI == "TOSSFIRE" && GasAreaID < GasArea.Length)
 				{
 					m_Path = new NavMeshPath();
 					Nav.CalculatePath(GasArea[GasAreaID].TossFirePosition(), m_Path);
@@ -448,7 +448,7 @@ public class GameSanta : MonoBehaviour
 			else
 			if (StatusAI == "USEGAS") TravelTarget = GasArea[GasAreaID].NextPointPosition();
 			else
-			if (StatusAI == "TOSSFIRE") TravelTarget = GasArea[GasAreaID].TossFirePosition();
+			if (StatusAI == "TOSSFIRE" && GasAreaID < GasArea.Length) TravelTarget = GasArea[GasAreaID].TossFirePosition();
 			else
 			if (StatusAI == "INSPECT") TravelTarget = Inspect;
 		}
@@ -768,7 +768,7 @@ public class GameSanta : MonoBehaviour
 	{
 		SeekPath = p.vectorPath;
 		// The path end is kept to tell when the agent has arrived.
-		SeekPathLast = MLib.Vector3To2(SeekPath[SeekPath.Count - 1]);
+		if (SeekPath.Count > 0) SeekPathLast = MLib.Vector3To2(SeekPath[SeekPath.Count - 1]);
 		SeekPathDone = true;
 	}
 

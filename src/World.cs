@@ -410,9 +410,9 @@ public class World : MonoBehaviour
 		{
 			for (int i = 0; i < Extensions.get_length((System.Array)LightFirePosition); i++)
 			{
-				// Only fires whose phase is non-zero animate. The phase wraps in [0,2), so |t−1|
+				// Only gas areas with a non-zero phase animate. The phase wraps in [0,2), so |t−1|
 				// swings 1→0→1 with a period of 2/LightFireSpeed (0.4 s at speed 5).
-				if (i < Extensions.get_length((System.Array)LightFireTime) && LightFireTime[i] != 0f)
+				if (i < Extensions.get_length((System.Array)LightFireTime) && LightFireTime[i] != 0f && (bool)GasAreaScript[i])
 				{
 					LightFireTime[i] = Mathf.Repeat(LightFireTime[i] + DeltaTime * LightFireSpeed, 2f);
 					LightFirePosition[i].z = GasAreaScript[i].LightScale;

@@ -63,6 +63,18 @@ public class SantaKidTests
 	}
 
 	[Fact]
+	public void SantaSkipsAnEmptyLastAreaAndTheEndingFollows()
+	{
+		GameSanta santa = Santa(new Vector3(-10, 0, -10), new Vector3(0.4f, 0, 0));
+		Transform last = Scene.World.GasArea.GetChild(1);
+		while (last.childCount > 0) last.GetChild(0).parent = null;
+		Assert.True(Scene.Until(() => Scene.Loaded != null, 3000));
+		Assert.Equal(2, santa.GasAreaID);
+		Assert.Equal("=EndingFire", Scene.Loaded);
+		Assert.DoesNotContain("Exception", Scene.Log.ToString());
+	}
+
+	[Fact]
 	public void SantaChasesAPlayerHeSees()
 	{
 		GameSanta santa = Santa(new Vector3(0, 0, 3), new Vector3(-5, 0, 0));

@@ -199,6 +199,7 @@ static class Scene
 		s.TransformGasVisible = Add<Transform>("GasVisible", at, go.transform);
 		s.TransformGasEmit = Add<Transform>("GasEmit", at, go.transform);
 		s.TransformFire = Add<Transform>("Fire", at, go.transform);
+		s.TransformFire.localScale = Vector3.zero;
 		s.TransformFireMatch = Add<Transform>("FireMatch", at, go.transform);
 		s.m_RendererBag = Add<MeshRenderer>("Bag In Hand", at, go.transform);
 		s.m_RendererGas = Add<MeshRenderer>("Gas In Hand", at, go.transform);

@@ -65,6 +65,7 @@ public class WorldTests
 		PlayerPrefs.SetInt("Quality", 2);
 		World world = Scene.World;
 		Scene.GasAreas(new Vector3(4, 0, 2));
+		Scene.Add<Transform>("Lamp", new Vector3(6, 0, 2), world.GasArea);
 		GameGasArea area = world.GasArea.GetChild(0).GetComponent<GameGasArea>();
 		area.LightScale = 3;
 		area.OnFire = true;
