@@ -1,6 +1,4 @@
 using UnityEngine;
-using UnityScript;
-using UnityScript.Lang;
 
 /// <summary>
 /// Drives per-level shader globals, fire-light flicker, frame timing for AI, scene changes and
@@ -210,7 +208,7 @@ public class World : MonoBehaviour
 		Shader.SetGlobalVector("_LightPlayerPos", LightPlayerPosition);
 		Shader.SetGlobalColor("_LightPlayerCol", LightPlayerColor);
 		LightFirePosition = null;
-		if ((bool)GasArea)
+		if (GasArea)
 		{
 			LightFirePosition = new Vector4[9];
 			for (int i = 0; i < 9; i++)
@@ -223,10 +221,10 @@ public class World : MonoBehaviour
 					LightFirePosition[i].y = GasArea.GetChild(i).position.z;
 					LightFirePosition[i].z = 1f;
 					LightFirePosition[i].w = 1f;
-					GameGasArea component = GasArea.GetChild(i).GetComponent<GameGasArea>();
-					if ((bool)component)
+					GameGasArea gasArea = GasArea.GetChild(i).GetComponent<GameGasArea>();
+					if (gasArea)
 					{
-						LightFirePosition[i].z = component.LightScale;
+						LightFirePosition[i].z = gasArea.LightScale;
 					}
 				}
 				else
@@ -235,27 +233,14 @@ public class World : MonoBehaviour
 				}
 			}
 		}
-		bool flag = false;
-		if (LightFirePosition == null)
-		{
-			flag = true;
-		}
-		else if (Extensions.get_length((System.Array)LightFirePosition) == 0)
-		{
-			flag = true;
-		}
 		// The shader always receives a 9-entry array, even without a gas area. Unity fixes a
 		// global array's size on its first set, so the 9 slots are sized up front.
-		if (flag)
+		if (LightFirePosition == null || LightFirePosition.Length == 0)
 		{
 			LightFirePosition = new Vector4[9];
-			int num = 0;
-			Vector4[] array = LightFirePosition;
-			int num2 = array.Length;
-			while (num < num2)
+			for (int i = 0; i < LightFirePosition.Length; i++)
 			{
-				array[num] = new Vector4(0f, 0f, 0f, 0f);
-				num++;
+				LightFirePosition[i] = new Vector4(0f, 0f, 0f, 0f);
 			}
 		}
 		Shader.SetGlobalVectorArray("_LightFirePos", LightFirePosition);
@@ -272,9 +257,9 @@ public class World : MonoBehaviour
 		DataTransfer = (GameDataTransfer)Object.FindObjectOfType(typeof(GameDataTransfer));
 		if (!DataTransfer)
 		{
-			GameObject val = new GameObject();
-			val.name = "Data Transfer";
-			DataTransfer = val.AddComponent<GameDataTransfer>();
+			GameObject transferObject = new GameObject();
+			transferObject.name = "Data Transfer";
+			DataTransfer = transferObject.AddComponent<GameDataTransfer>();
 		}
 		else if (UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == "=MainMenu")
 		{
@@ -290,7 +275,7 @@ public class World : MonoBehaviour
 		}
 		UpdateQuality(qualityUse);
 		WorldColorAlpha = WorldColor.a;
-		if ((bool)GasArea)
+		if (GasArea)
 		{
 			LightFirePosition = new Vector4[GasArea.childCount];
 			GasAreaScript = new GameGasArea[GasArea.childCount];
@@ -302,7 +287,7 @@ public class World : MonoBehaviour
 				LightFirePosition[i].y = GasArea.GetChild(i).position.z;
 				LightFirePosition[i].z = 1f;
 				LightFirePosition[i].w = 1f;
-				if ((bool)GasAreaScript[i])
+				if (GasAreaScript[i])
 				{
 					LightFirePosition[i].z = GasAreaScript[i].LightScale;
 				}
@@ -341,7 +326,7 @@ public class World : MonoBehaviour
 		SpeedAI = Time.timeScale;
 		// While an interaction is open, the AI is frozen and the status reads INTERACT. Once it
 		// closes, the status falls back to GAME.
-		if ((bool)Interact)
+		if (Interact)
 		{
 			GameStatus = "INTERACT";
 			SpeedAI = 0f;
@@ -356,12 +341,12 @@ public class World : MonoBehaviour
 			SpeedAI = 0f;
 			DeltaTimeAI = 0f;
 		}
-		if ((bool)PlayerScr && PlayerScr.Anim == "Wake")
+		if (PlayerScr && PlayerScr.Anim == "Wake")
 		{
 			SpeedAI = 0f;
 			DeltaTimeAI = 0f;
 		}
-		if ((UnityEngine.SceneManagement.SceneManager.GetActiveScene().name != "=MainMenu") & Input.GetKeyDown(KeyCode.Escape))
+		if ((UnityEngine.SceneManagement.SceneManager.GetActiveScene().name != "=MainMenu") && Input.GetKeyDown(KeyCode.Escape))
 		{
 			ChangeScene = "=MainMenu";
 		}
@@ -400,7 +385,7 @@ public class World : MonoBehaviour
 
 	public virtual void LateUpdate()
 	{
-		if ((bool)LightPlayerTransform)
+		if (LightPlayerTransform)
 		{
 			LightPlayerPosition.x = LightPlayerTransform.position.x;
 			LightPlayerPosition.z = LightPlayerTransform.position.z;
@@ -408,11 +393,11 @@ public class World : MonoBehaviour
 		}
 		if (LightFirePosition != null)
 		{
-			for (int i = 0; i < Extensions.get_length((System.Array)LightFirePosition); i++)
+			for (int i = 0; i < LightFirePosition.Length; i++)
 			{
 				// Only gas areas with a non-zero phase animate. The phase wraps in [0,2), so |t−1|
 				// swings 1→0→1 with a period of 2/LightFireSpeed (0.4 s at speed 5).
-				if (i < Extensions.get_length((System.Array)LightFireTime) && LightFireTime[i] != 0f && (bool)GasAreaScript[i])
+				if (i < LightFireTime.Length && LightFireTime[i] != 0f && GasAreaScript[i])
 				{
 					LightFireTime[i] = Mathf.Repeat(LightFireTime[i] + DeltaTime * LightFireSpeed, 2f);
 					LightFirePosition[i].z = GasAreaScript[i].LightScale;
@@ -462,11 +447,7 @@ public class World : MonoBehaviour
 	/// </summary>
 	public virtual int GetLayerMaskLevelEntities()
 	{
-		int num = 8;
-		int num2 = 10;
-		int num3 = 1 << num;
-		int num4 = 1 << num2;
-		return num3 | num4;
+		return (1 << 8) | (1 << 10);
 	}
 
 	/// <summary>
@@ -474,8 +455,7 @@ public class World : MonoBehaviour
 	/// </summary>
 	public virtual int GetLayerMaskLevel()
 	{
-		int num = 8;
-		return 1 << num;
+		return 1 << 8;
 	}
 
 	/// <summary>
@@ -484,11 +464,7 @@ public class World : MonoBehaviour
 	/// </summary>
 	public virtual int GetLayerMaskLook()
 	{
-		int num = 8;
-		int num2 = 9;
-		int num3 = 1 << num;
-		int num4 = 1 << num2;
-		return num3 | num4;
+		return (1 << 8) | (1 << 9);
 	}
 
 	/// <summary>
@@ -502,8 +478,8 @@ public class World : MonoBehaviour
 		bool result = false;
 		if (AllowFindInLight)
 		{
-			Vector3 position = Lit.transform.position;
-			if (!(Vector3.Distance(position, Pos) > Lit.range * 0.75f) && !(Vector3.Angle(Lit.transform.forward, (Pos - position).normalized) > Lit.spotAngle * 0.4f) && !Physics.Raycast(position, Pos - position, Vector3.Distance(Pos, position), GetLayerMaskLook()) && !Physics.Raycast(Pos, position - Pos, Vector3.Distance(Pos, position), GetLayerMaskLook()))
+			Vector3 lightPosition = Lit.transform.position;
+			if (!(Vector3.Distance(lightPosition, Pos) > Lit.range * 0.75f) && !(Vector3.Angle(Lit.transform.forward, (Pos - lightPosition).normalized) > Lit.spotAngle * 0.4f) && !Physics.Raycast(lightPosition, Pos - lightPosition, Vector3.Distance(Pos, lightPosition), GetLayerMaskLook()) && !Physics.Raycast(Pos, lightPosition - Pos, Vector3.Distance(Pos, lightPosition), GetLayerMaskLook()))
 			{
 				result = true;
 			}
@@ -518,33 +494,32 @@ public class World : MonoBehaviour
 	/// </summary>
 	public virtual void UpdateQuality(int QualityUse)
 	{
-		UnityStandardAssets.ImageEffects.EdgeDetection component = Camera.main.GetComponent<UnityStandardAssets.ImageEffects.EdgeDetection>();
-		UnityStandardAssets.ImageEffects.ContrastEnhance component2 = Camera.main.GetComponent<UnityStandardAssets.ImageEffects.ContrastEnhance>();
-		UnityStandardAssets.ImageEffects.Antialiasing component3 = Camera.main.GetComponent<UnityStandardAssets.ImageEffects.Antialiasing>();
-		UnityStandardAssets.ImageEffects.NoiseAndScratches component4 = Camera.main.GetComponent<UnityStandardAssets.ImageEffects.NoiseAndScratches>();
-		CC_DoubleVision component5 = Camera.main.GetComponent<CC_DoubleVision>();
-		CC_RGBSplit component6 = Camera.main.GetComponent<CC_RGBSplit>();
-		CC_AnalogTV component7 = Camera.main.GetComponent<CC_AnalogTV>();
-		UnityStandardAssets.ImageEffects.BloomOptimized component8 = Camera.main.GetComponent<UnityStandardAssets.ImageEffects.BloomOptimized>();
-		bool enabled = false;
-		bool enabled2 = false;
+		UnityStandardAssets.ImageEffects.EdgeDetection edgeDetection = Camera.main.GetComponent<UnityStandardAssets.ImageEffects.EdgeDetection>();
+		UnityStandardAssets.ImageEffects.ContrastEnhance contrastEnhance = Camera.main.GetComponent<UnityStandardAssets.ImageEffects.ContrastEnhance>();
+		UnityStandardAssets.ImageEffects.Antialiasing antialiasing = Camera.main.GetComponent<UnityStandardAssets.ImageEffects.Antialiasing>();
+		UnityStandardAssets.ImageEffects.NoiseAndScratches noiseAndScratches = Camera.main.GetComponent<UnityStandardAssets.ImageEffects.NoiseAndScratches>();
+		CC_DoubleVision doubleVision = Camera.main.GetComponent<CC_DoubleVision>();
+		CC_RGBSplit rgbSplit = Camera.main.GetComponent<CC_RGBSplit>();
+		CC_AnalogTV analogTV = Camera.main.GetComponent<CC_AnalogTV>();
+		UnityStandardAssets.ImageEffects.BloomOptimized bloom = Camera.main.GetComponent<UnityStandardAssets.ImageEffects.BloomOptimized>();
+		bool enableBasic = false;
+		bool enableHigh = false;
 		if (QualityUse >= 1)
 		{
-			enabled = true;
+			enableBasic = true;
 		}
 		if (QualityUse >= 2)
 		{
-			enabled2 = true;
+			enableHigh = true;
 		}
-		component.enabled = enabled;
-		component2.enabled = enabled2;
-		component3.enabled = enabled;
-		component4.enabled = enabled;
-		component5.enabled = enabled2;
-		component6.enabled = enabled2;
-		component7.enabled = enabled;
-		component8.enabled = enabled;
-		component6.enabled = enabled2;
+		edgeDetection.enabled = enableBasic;
+		contrastEnhance.enabled = enableHigh;
+		antialiasing.enabled = enableBasic;
+		noiseAndScratches.enabled = enableBasic;
+		doubleVision.enabled = enableHigh;
+		rgbSplit.enabled = enableHigh;
+		analogTV.enabled = enableBasic;
+		bloom.enabled = enableBasic;
 		PlayerPrefs.SetInt("Quality", QualityUse);
 		PlayerPrefs.Save();
 	}
