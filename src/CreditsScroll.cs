@@ -64,7 +64,7 @@ public class CreditsScroll : MonoBehaviour {
 
 				//----
 
-				var PA = PatreonAsset.text.ToUpper().Trim().Split( "\n"[0] );
+				var PA = PatreonAsset.text.ToUpper().Trim().Split( '\n' );
 				// Names past PatreonLimit are dropped; the fifty-name loop below still needs at
 				// least fifty entries or it indexes past the array.
 				int PC = PA.Length;
@@ -106,7 +106,7 @@ public class CreditsScroll : MonoBehaviour {
 
 				// Patreon:
 				// --------
-				System.Array.Sort( PA2, new System.Comparison<string>( CompareNames ) );
+				System.Array.Sort( PA2, CompareNames );
 				// AP is not reset: this block continues from entry 50, after the blanked top
 				// names.
 				PatreonTM = PatreonTransform.GetComponentsInChildren<TextMesh>();

@@ -70,7 +70,7 @@ public class GameClues : MonoBehaviour
 			{ ClueLocation = DataTransfer.Ints["ClueA1Location"]; DataTransfer.Ints.Remove("ClueA1Location");}
 			// The key was removed above, so Add does not meet a duplicate.
 			DataTransfer.Ints.Add("ClueA1Location",ClueLocation);
-			ClueUseA1 = (GameObject)Instantiate(ClueA1,transform.GetChild(ClueLocation).position,transform.GetChild(ClueLocation).rotation);
+			ClueUseA1 = Instantiate(ClueA1,transform.GetChild(ClueLocation).position,transform.GetChild(ClueLocation).rotation);
 			ClueUseA1.transform.localScale = Vector3.one;
 
 			GameObject ClueUseNumber = GameObject.Find("ClueA1Number");
@@ -81,7 +81,7 @@ public class GameClues : MonoBehaviour
 			if (DataTransfer.Ints.ContainsKey("ClueA2Location"))
 			{ ClueLocation = DataTransfer.Ints["ClueA2Location"]; DataTransfer.Ints.Remove("ClueA2Location");}
 			DataTransfer.Ints.Add("ClueA2Location",ClueLocation);
-			ClueUseA2 = (GameObject)Instantiate(ClueA2,transform.GetChild(ClueLocation).position,transform.GetChild(ClueLocation).rotation);
+			ClueUseA2 = Instantiate(ClueA2,transform.GetChild(ClueLocation).position,transform.GetChild(ClueLocation).rotation);
 			ClueUseA2.transform.localScale = Vector3.one;
 
 			GameObject ClueUseNumber = GameObject.Find("ClueA2Number");
@@ -91,7 +91,7 @@ public class GameClues : MonoBehaviour
 			if (DataTransfer.Ints.ContainsKey("ClueA3Location"))
 			{ ClueLocation = DataTransfer.Ints["ClueA3Location"]; DataTransfer.Ints.Remove("ClueA3Location");}
 			DataTransfer.Ints.Add("ClueA3Location",ClueLocation);
-			ClueUseA3 = (GameObject)Instantiate(ClueA3,transform.GetChild(ClueLocation).position,transform.GetChild(ClueLocation).rotation);
+			ClueUseA3 = Instantiate(ClueA3,transform.GetChild(ClueLocation).position,transform.GetChild(ClueLocation).rotation);
 			ClueUseA3.transform.localScale = Vector3.one;
 
 			GameObject ClueUseNumber = GameObject.Find("ClueA3Number");
@@ -101,7 +101,7 @@ public class GameClues : MonoBehaviour
 			if (DataTransfer.Ints.ContainsKey("ClueB1Location"))
 			{ ClueLocation = DataTransfer.Ints["ClueB1Location"]; DataTransfer.Ints.Remove("ClueB1Location");}
 			DataTransfer.Ints.Add("ClueB1Location",ClueLocation);
-			ClueUseB1 = (GameObject)Instantiate(ClueB1,transform.GetChild(ClueLocation).position,transform.GetChild(ClueLocation).rotation);
+			ClueUseB1 = Instantiate(ClueB1,transform.GetChild(ClueLocation).position,transform.GetChild(ClueLocation).rotation);
 			ClueUseB1.transform.localScale = Vector3.one;
 
 			GameObject ClueUseNumber = GameObject.Find("ClueB1A");
@@ -115,7 +115,7 @@ public class GameClues : MonoBehaviour
 			if (DataTransfer.Ints.ContainsKey("ClueB2Location"))
 			{ ClueLocation = DataTransfer.Ints["ClueB2Location"]; DataTransfer.Ints.Remove("ClueB2Location");}
 			DataTransfer.Ints.Add("ClueB2Location",ClueLocation);
-			ClueUseB2 = (GameObject)Instantiate(ClueB2,transform.GetChild(ClueLocation).position,transform.GetChild(ClueLocation).rotation);
+			ClueUseB2 = Instantiate(ClueB2,transform.GetChild(ClueLocation).position,transform.GetChild(ClueLocation).rotation);
 			ClueUseB2.transform.localScale = Vector3.one;
 
 			GameObject ClueUseNumber = GameObject.Find("ClueB2A");
@@ -129,7 +129,7 @@ public class GameClues : MonoBehaviour
 			if (DataTransfer.Ints.ContainsKey("ClueC1Location"))
 			{ ClueLocation = DataTransfer.Ints["ClueC1Location"]; DataTransfer.Ints.Remove("ClueC1Location");}
 			DataTransfer.Ints.Add("ClueC1Location",ClueLocation);
-			ClueUseC1 = (GameObject)Instantiate(ClueC1,transform.GetChild(ClueLocation).position,transform.GetChild(ClueLocation).rotation);
+			ClueUseC1 = Instantiate(ClueC1,transform.GetChild(ClueLocation).position,transform.GetChild(ClueLocation).rotation);
 			ClueUseC1.transform.localScale = Vector3.one;
 
 			GameObject ClueUseNumber = GameObject.Find("ClueC1");
@@ -141,7 +141,7 @@ public class GameClues : MonoBehaviour
 			if (DataTransfer.Ints.ContainsKey("ClueC2Location"))
 			{ ClueLocation = DataTransfer.Ints["ClueC2Location"]; DataTransfer.Ints.Remove("ClueC2Location");}
 			DataTransfer.Ints.Add("ClueC2Location",ClueLocation);
-			ClueUseC2 = (GameObject)Instantiate(ClueC2,transform.GetChild(ClueLocation).position,transform.GetChild(ClueLocation).rotation);
+			ClueUseC2 = Instantiate(ClueC2,transform.GetChild(ClueLocation).position,transform.GetChild(ClueLocation).rotation);
 			ClueUseC2.transform.localScale = Vector3.one;
 
 			GameObject ClueUseNumber = GameObject.Find("ClueC2B");

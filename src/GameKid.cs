@@ -249,7 +249,7 @@ public class GameKid : MonoBehaviour
 				if (SeekPathDone)
 				{
 					SeekTime++;
-					Seek.StartPath(transform.position, TravelTarget, new Pathfinding.OnPathDelegate(OnPathComplete));
+					Seek.StartPath(transform.position, TravelTarget, OnPathComplete);
 					SeekPathDone = false;
 				}
 		}

@@ -464,7 +464,7 @@ public class GameSanta : MonoBehaviour
 				if (SeekPathDone)
 				{
 					SeekTime += 1;
-					Seek.StartPath(this.transform.position, TravelTarget, new Pathfinding.OnPathDelegate(OnPathComplete));
+					Seek.StartPath(this.transform.position, TravelTarget, OnPathComplete);
 					SeekPathDone = false;
 				}
 			}
@@ -750,7 +750,7 @@ public class GameSanta : MonoBehaviour
 				if (StatusDropGas >= 1f)
 				{
 					StatusDropGas--;
-					GameObject Temp = (GameObject)Object.Instantiate(World.DropGas, new Vector3(TransformGasEmit.position.x, transform.position.y + World.DropGasOffset, TransformGasEmit.position.z), Quaternion.identity);
+					GameObject Temp = Object.Instantiate(World.DropGas, new Vector3(TransformGasEmit.position.x, transform.position.y + World.DropGasOffset, TransformGasEmit.position.z), Quaternion.identity);
 					Temp.transform.parent = World.DropGasParent;
 					Temp.transform.eulerAngles = new Vector3(90, Random.value * 360, 0);
 					Temp.transform.localScale = Vector3.one * Random.Range(World.DropGasScale.x, World.DropGasScale.y);
