@@ -50,7 +50,7 @@ public class BGInferno : MonoBehaviour
 	    float Gradient = Mathf.InverseLerp(Minimum, Maximum, World.PlayerTra.position.z);
 	    Cam.backgroundColor = ColorBG.Evaluate(Gradient);
         World.WorldColor = ColorBG.Evaluate(Gradient);
-        World.WorldFog = ColorBG.Evaluate(Gradient);;
+        World.WorldFog = ColorBG.Evaluate(Gradient);
         World.WorldColorBase = ColoBase.Evaluate(Gradient);
         World.WorldColorGlowFog = ColoBase.Evaluate(Gradient);
     	// The glow fog takes the base tint at half opacity.

@@ -115,8 +115,6 @@ public class GameCamera : MonoBehaviour
 				// Near a wall the camera pulls in toward Follow2DOffsetH.x; with defaults 1 to 2,
 				// FollowStep 0.5 puts it 1.5 behind.
 				FollowPos.z = TargetPos.z - Mathf.Lerp(Follow2DOffsetH.x,Follow2DOffsetH.y,FollowStep);
-				transform.position = FollowPos;
-				FollowPos = transform.position;
 				// Height runs the other way, from Follow2DOffsetV.y at a wall down to .x in the
 				// open, so the camera climbs as it closes in.
 				FollowPos.y = TargetPos.y + Mathf.Lerp(Follow2DOffsetV.y,Follow2DOffsetV.x,FollowStep);
@@ -215,8 +213,6 @@ public class GameCamera : MonoBehaviour
 				Vector2 FollowP = Random.insideUnitCircle;
 				Vector3 SnowPos = World.SnowTra.position;
 				SnowPos.x = World.PlayerTra.position.x + FollowP.x;
-				World.SnowTra.position = SnowPos;
-				SnowPos = World.SnowTra.position;
 				SnowPos.z = World.PlayerTra.position.z + FollowP.y;
 				World.SnowTra.position = SnowPos;
 			} else if (World.SnowPfx.isPlaying)

@@ -75,8 +75,6 @@ public class GameCutscene : MonoBehaviour
 			Vector2 FollowP = Random.insideUnitCircle * 5;
 			Vector3 SnowPos = World.SnowTra.position;
 			SnowPos.x = _Camera.position.x + FollowP.x;
-			World.SnowTra.position = SnowPos;
-			SnowPos = World.SnowTra.position;
 			SnowPos.z = _Camera.position.z + FollowP.y;
 			World.SnowTra.position = SnowPos;
 		}

@@ -198,8 +198,7 @@ public class GameKid : MonoBehaviour
 					{
 						World.PlayerScr.Anim = "Thrown";
 						World.PlayerScr.Angle.y = MLib.DirectionToAngle(transform.position - World.PlayerTra.position);
-						float Dir = World.PlayerScr.Angle.y;
-						World.PlayerTra.eulerAngles = new Vector3(World.PlayerTra.eulerAngles.x, Dir, World.PlayerTra.eulerAngles.z);
+						World.PlayerTra.eulerAngles = new Vector3(World.PlayerTra.eulerAngles.x, World.PlayerScr.Angle.y, World.PlayerTra.eulerAngles.z);
 					}
 
 					if (StatusAnimation != "RunLoop") StatusAnimation = "RunStart";
@@ -300,9 +299,8 @@ public class GameKid : MonoBehaviour
 		// then the child is snapped onto the hit height.
 		if (Physics.Raycast(transform.position + new Vector3(0, 0.25f, 0), new Vector3(0, -1, 0), out Hit, Mathf.Infinity, World.GetLayerMaskLevel()))
 		{
-			float ToY = Hit.point.y;
 			Vector3 From = transform.position;
-			From.y = ToY;
+			From.y = Hit.point.y;
 			transform.position = From;
 		}
 
@@ -311,11 +309,9 @@ public class GameKid : MonoBehaviour
 		float AngleNew = Mathf.LerpAngle(AngleLast, transform.eulerAngles.y, SpeedAngle * World.DeltaTime);
 		transform.eulerAngles = new Vector3(transform.eulerAngles.x, AngleNew, transform.eulerAngles.z);
 
-		int XX = 0;
-		transform.eulerAngles = new Vector3(XX, transform.eulerAngles.y, transform.eulerAngles.z);
+		transform.eulerAngles = new Vector3(0, transform.eulerAngles.y, transform.eulerAngles.z);
 
-		int ZZ = 0;
-		transform.eulerAngles = new Vector3(transform.eulerAngles.x, transform.eulerAngles.y, ZZ);
+		transform.eulerAngles = new Vector3(transform.eulerAngles.x, transform.eulerAngles.y, 0);
 
 		// Clip-end transitions are checked only when the state did not change this frame, so
 		// normalizedTime belongs to the clip that is actually playing.

@@ -191,12 +191,12 @@ public class HouseTransition : MonoBehaviour
                 if (Transition == "HATCHL") {
                     Transition = "";
                     // Each hatch moves the player to the other hatch, keeping the current height.
-                    World.PlayerTra.position = World.PlayerTra.position = new Vector3(InteractHatchR.transform.position.x, World.PlayerTra.position.y, InteractHatchR.transform.position.z);
+                    World.PlayerTra.position = new Vector3(InteractHatchR.transform.position.x, World.PlayerTra.position.y, InteractHatchR.transform.position.z);
                 }
 
                 if (Transition == "HATCHR") {
                     Transition = "";
-                    World.PlayerTra.position = World.PlayerTra.position = new Vector3(InteractHatchL.transform.position.x, World.PlayerTra.position.y, InteractHatchL.transform.position.z);
+                    World.PlayerTra.position = new Vector3(InteractHatchL.transform.position.x, World.PlayerTra.position.y, InteractHatchL.transform.position.z);
                 }
 
                 if (Transition == "DIG") {

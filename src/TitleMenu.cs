@@ -46,74 +46,62 @@ public class TitleMenu : MonoBehaviour {
 				//----
 
 				if ( PlayerPrefs.HasKey("A") ) {
-						var ABC = 1f;
 						var CC = Endings[0].color;
-						CC.a = ABC;
+						CC.a = 1f;
 						Endings[0].color = CC;
 				} else {
-						var ABC = 0.25f;
 						var CC = Endings[0].color;
-						CC.a = ABC;
+						CC.a = 0.25f;
 						Endings[0].color = CC;
 				}
 
 				if ( PlayerPrefs.HasKey("B") ) {
-						var ABC = 1f;
 						var CC = Endings[1].color;
-						CC.a = ABC;
+						CC.a = 1f;
 						Endings[1].color = CC;
 				} else {
-						var ABC = 0.25f;
 						var CC = Endings[1].color;
-						CC.a = ABC;
+						CC.a = 0.25f;
 						Endings[1].color = CC;
 				}
 
 				if ( PlayerPrefs.HasKey("C") ) {
-						var ABC = 1f;
 						var CC = Endings[2].color;
-						CC.a = ABC;
+						CC.a = 1f;
 						Endings[2].color = CC;
 				} else {
-						var ABC = 0.25f;
 						var CC = Endings[2].color;
-						CC.a = ABC;
+						CC.a = 0.25f;
 						Endings[2].color = CC;
 				}
 
 				if ( PlayerPrefs.HasKey("D") ) {
-						var ABC = 1f;
 						var CC = Endings[3].color;
-						CC.a = ABC;
+						CC.a = 1f;
 						Endings[3].color = CC;
 				} else {
-						var ABC = 0.25f;
 						var CC = Endings[3].color;
-						CC.a = ABC;
+						CC.a = 0.25f;
 						Endings[3].color = CC;
 				}
 
 				if ( PlayerPrefs.HasKey("E") ) {
-						var ABC = 1f;
 						var CC = Endings[4].color;
-						CC.a = ABC;
+						CC.a = 1f;
 						Endings[4].color = CC;
 				} else {
-						var ABC = 0.25f;
 						var CC = Endings[4].color;
-						CC.a = ABC;
+						CC.a = 0.25f;
 						Endings[4].color = CC;
 				}
 
 				if ( PlayerPrefs.HasKey("F") ) {
-						var ABC = 1f;
 						var CC = Endings[5].color;
-						CC.a = ABC;
+						CC.a = 1f;
 						Endings[5].color = CC;
 				} else {
-						var ABC = 0.25f;
 						var CC = Endings[5].color;
-						CC.a = ABC;
+						CC.a = 0.25f;
 						Endings[5].color = CC;
 				}
 		}
