@@ -77,9 +77,9 @@ public class FlashbackSequence : MonoBehaviour
 	public virtual void  Update ()
 	{
         if (World.SnowTra) {
-            Vector2 PortCircle = Random.insideUnitCircle * 5;
+            Vector2 FollowP = Random.insideUnitCircle * 5;
             // Moves snow around the camera at a random offset up to 5 units each frame.
-            World.SnowTra.position = new Vector3(_Camera.position.x + PortCircle.x, World.SnowTra.position.y, _Camera.position.z + PortCircle.y);
+            World.SnowTra.position = new Vector3(_Camera.position.x + FollowP.x, World.SnowTra.position.y, _Camera.position.z + FollowP.y);
         }
         
         for (int I = 0; I < FlashbackInteract.Length; I++) {

@@ -81,9 +81,9 @@ public class GameDoor : MonoBehaviour {
 		// At speed 6.5 a full swing takes about 0.15 s, e.g. from 0 to 90 degrees open.
 		if(Open) Open01=Mathf.Clamp01(Open01+World.DeltaTime*AngleSpeed);
 		if(!Open) Open01=Mathf.Clamp01(Open01-World.DeltaTime*AngleSpeed);
-		float AngleYOld=Mathf.Lerp(AngleClose,AngleOpen,Open01);
+		float AngleY=Mathf.Lerp(AngleClose,AngleOpen,Open01);
 		Vector3 Temp=Door.localEulerAngles;
-		Temp.y=AngleYOld;
+		Temp.y=AngleY;
 		Door.localEulerAngles=Temp;
 	}
 

@@ -98,9 +98,9 @@ public class GameSanta : MonoBehaviour
 		// Saved every frame while a scene change is pending, so the next scene's StatusGet
 		// restores the latest position, bag and area.
 		if (this.World.ChangeSceneNow > 0) StatusSet();
-		bool isMoving = false;
+		bool SeekPosReached = false;
 		Vector3 Pos = this.transform.position;
-		float Ang1 = this.transform.eulerAngles.y;
+		float AngleLast = this.transform.eulerAngles.y;
 		Vector3 Nex = Pos;
 		if (Nav) Nex = MLib.NavPathNext(m_Path);
 		// Index 0 of an A* vectorPath is the start point, so element 1 is the next waypoint to
@@ -369,7 +369,7 @@ public class GameSanta : MonoBehaviour
 				if (Vector2.Distance(new Vector2(this.transform.position.x, this.transform.position.z), new Vector2(Nex.x, Nex.z)) <= MoveSpeedCurrent * this.World.DeltaTimeAI)
 				{
 					this.transform.position = Nex;
-					isMoving = true;
+					SeekPosReached = true;
 				}
 				else
 				this.transform.position = this.transform.position + new Vector3(Dir.x * MoveSpeedCurrent, 0, Dir.y * MoveSpeedCurrent) * Mathf.Abs(TransformMove.localPosition.z * 10) * this.World.DeltaTimeAI;
@@ -457,7 +457,7 @@ public class GameSanta : MonoBehaviour
 			// SeekTime drops by SeekSpeed per second and each request adds 1. With SeekSpeed 5
 			// that is about one repath every 0.2 s, or sooner when a waypoint is reached.
 			if (SeekTime > 0) SeekTime -= Time.deltaTime * SeekSpeed;
-			if (SeekTime <= 0 || isMoving)
+			if (SeekTime <= 0 || SeekPosReached)
 			{
 				// Only one path request is in flight at a time; OnPathComplete sets this flag
 				// again.
@@ -540,12 +540,12 @@ public class GameSanta : MonoBehaviour
 		}
 		if (StatusRun)
 		{
-			float AngleNew = Mathf.LerpAngle(Ang1, Ang, SpeedAngle * 2 * this.World.DeltaTimeAI);
+			float AngleNew = Mathf.LerpAngle(AngleLast, Ang, SpeedAngle * 2 * this.World.DeltaTimeAI);
 			transform.eulerAngles = new Vector3(transform.eulerAngles.x, AngleNew, transform.eulerAngles.z);
 		}
 		else
 		{
-			float AngleNew = Mathf.LerpAngle(Ang1, Ang, SpeedAngle * this.World.DeltaTimeAI);
+			float AngleNew = Mathf.LerpAngle(AngleLast, Ang, SpeedAngle * this.World.DeltaTimeAI);
 			transform.eulerAngles = new Vector3(transform.eulerAngles.x, AngleNew, transform.eulerAngles.z);
 		}
 		// Pitch and roll are forced to 0; only yaw turns the agent.
@@ -750,10 +750,10 @@ public class GameSanta : MonoBehaviour
 				if (StatusDropGas >= 1f)
 				{
 					StatusDropGas--;
-					GameObject Temp = Object.Instantiate(World.DropGas, new Vector3(TransformGasEmit.position.x, transform.position.y + World.DropGasOffset, TransformGasEmit.position.z), Quaternion.identity);
-					Temp.transform.parent = World.DropGasParent;
-					Temp.transform.eulerAngles = new Vector3(90, Random.value * 360, 0);
-					Temp.transform.localScale = Vector3.one * Random.Range(World.DropGasScale.x, World.DropGasScale.y);
+					GameObject Puddle = Object.Instantiate(World.DropGas, new Vector3(TransformGasEmit.position.x, transform.position.y + World.DropGasOffset, TransformGasEmit.position.z), Quaternion.identity);
+					Puddle.transform.parent = World.DropGasParent;
+					Puddle.transform.eulerAngles = new Vector3(90, Random.value * 360, 0);
+					Puddle.transform.localScale = Vector3.one * Random.Range(World.DropGasScale.x, World.DropGasScale.y);
 				}
 				// Returning here skips the stop and reset below, so pouring continues smoothly
 				// while walking.
