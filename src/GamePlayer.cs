@@ -213,10 +213,10 @@ public virtual void Update () {
 	//Make Matrix From Camera
 	var MatrixAngle = CameraParent.eulerAngles.y;
 	
-	// 0.017453292 converts degrees to radians; the camera's yaw turns stick forward and right into
-	// world X/Z, so at a yaw of 90 forward pushes along +X.
-	MoveWorld = new Vector2 (Mathf.Sin (0.017453292f * (MatrixAngle)), Mathf.Cos (0.017453292f * (MatrixAngle))) * Move.y;
-	MoveWorld += new Vector2 (Mathf.Sin (0.017453292f * (MatrixAngle + 90)), Mathf.Cos (0.017453292f * (MatrixAngle + 90))) * Move.x;
+	// The camera's yaw turns stick forward and right into world X/Z, so at a yaw of 90 forward
+	// pushes along +X.
+	MoveWorld = new Vector2 (Mathf.Sin (Mathf.Deg2Rad * (MatrixAngle)), Mathf.Cos (Mathf.Deg2Rad * (MatrixAngle))) * Move.y;
+	MoveWorld += new Vector2 (Mathf.Sin (Mathf.Deg2Rad * (MatrixAngle + 90)), Mathf.Cos (Mathf.Deg2Rad * (MatrixAngle + 90))) * Move.x;
 	
 	// Normalizing gives full speed for any direction, with analog strength only selecting walk or
 	// run; a zero vector stays zero.
